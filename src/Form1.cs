@@ -68,11 +68,11 @@ namespace om
         SolidBrush brushB = new SolidBrush(Color.FromArgb(150, 200, 255));
         SolidBrush brushBlack = new SolidBrush(Color.FromArgb(50, 50, 50));
         SolidBrush brushWhite = new SolidBrush(Color.FromArgb(100, 255, 255, 255));
-        Image imgButX = Image.FromFile(Application.StartupPath + "\\ui\\x_over.png");
-        Image imgButO = Image.FromFile(Application.StartupPath + "\\ui\\o_over.png");
+        Image imgButX = Image.FromFile(Application.StartupPath + "/ui/x_over.png");
+        Image imgButO = Image.FromFile(Application.StartupPath + "/ui/o_over.png");
         Font font = new Font("Arial", 7.5f, FontStyle.Bold);
         Font iFont = new Font("Arial", 6f, FontStyle.Regular);
-        public static Image bkg = Image.FromFile(Application.StartupPath + "\\ui\\bkg.png");
+        public static Image bkg = Image.FromFile(Application.StartupPath + "/ui/bkg.png");
         public static cGuide[] guide = new cGuide[20];
         public static cGuideH[] guideH = new cGuideH[20];
         private System.Windows.Forms.MenuItem menuItem6;
@@ -154,7 +154,7 @@ namespace om
 	        InitializeComponent();
             this.Visible = false;
             // INIT context Menu
-            iconProvider = new ioMenuIconProvider(Application.StartupPath + "\\ui\\menu\\");
+            iconProvider = new ioMenuIconProvider(Application.StartupPath + "/ui/menu/");
 	        new ioMenuItems(this.contextMenu1, iconProvider.trayIcons);
             // The timers are enabled in InitializeComponent but cannot tick before Application.Run
             // starts the message loop, so both devices exist before the first updateMouse.
@@ -428,7 +428,7 @@ namespace om
         {
             try
             {
-                FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Application.StartupPath + "\\io_update.exe");
+                FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Application.StartupPath + "/io_update.exe");
                 if (fvi.FileDescription != "welroNex live update")
                 {
                     MessageBox.Show("Filesystem has been modified. You have to reinstall orangePixelMeter. You can download the latest version at http://www.welronex.example/", "Critical error");
@@ -444,7 +444,7 @@ namespace om
             try
             {
                 Process m = new Process();
-                m.StartInfo.FileName = Application.StartupPath + "\\io_update.exe";
+                m.StartInfo.FileName = Application.StartupPath + "/io_update.exe";
                 m.StartInfo.Arguments = "om06 " + build + " false";
                 m.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 m.StartInfo.UseShellExecute = false;
@@ -1137,7 +1137,7 @@ namespace om
             g.DrawImageUnscaled(this.imageList1.Images[0], this.mouseX- this.thisX-5, this.mouseY- this.thisY-5);
         }
         /// <summary>
-        /// Four white copies offset by half a pixel form a halo under the black text, so labels
+        /// Four white copies offset by half a pixel form a halo under the text, so labels
         /// stay readable over any screen content.
         /// </summary>
         private void drawOut(Graphics g, string txt, Font f, Brush b, int x, int y)
@@ -1147,7 +1147,7 @@ namespace om
             g.DrawString(txt, f, this.brushWhite, x + .5f, y + .5f);
             g.DrawString(txt, f, this.brushWhite, x + .5f, y - .5f);
 
-            g.DrawString(txt, f, this.brushBlack, x, y);
+            g.DrawString(txt, f, b, x, y);
         }
         private void Form1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
@@ -1237,7 +1237,7 @@ namespace om
         {
             // update check 
             Process p = new Process();
-            p.StartInfo.FileName = Application.StartupPath + "\\io_update.exe";
+            p.StartInfo.FileName = Application.StartupPath + "/io_update.exe";
             p.StartInfo.Arguments = "om06 " + build+ " true";
             p.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
             p.StartInfo.UseShellExecute = false;
@@ -1253,7 +1253,7 @@ namespace om
             // options
             try
             {
-                this.color.changeTab(2);
+                this.color.changeTab(1);
                 this.color.Show();
             }
             catch

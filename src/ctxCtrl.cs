@@ -6,8 +6,9 @@ using System.Windows.Forms;
 namespace om
 {
     /// <summary>
-    /// Hidden helper window. It has zero opacity, is disabled and has no taskbar entry, so it
-    /// cannot be seen or clicked.
+    /// Hidden helper window that owns the tray menu. It has zero opacity and no taskbar entry, so
+    /// it cannot be seen. It stays enabled: a menu shown for a disabled owner takes no clicks under
+    /// Mono.
     /// </summary>
     public class ctxCtrl : Form
     {
@@ -51,7 +52,6 @@ namespace om
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(10, 10);
-            this.Enabled = false;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "ctxCtrl";

@@ -7,16 +7,20 @@ namespace om {
 		/// Every instance loads its own copy of the highlight image from the ui folder under the
 		/// startup path, and FromFile throws if the file is missing.
 		/// </summary>
-		System.Drawing.Image imgSel = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\ui\\selItem.PNG",true);
+		System.Drawing.Image imgSel = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + "/ui/selItem.PNG",true);
 		Font font=new Font("Verdana", 8);
 		Font fontGroup=new Font("Verdana", 6,FontStyle.Bold);
 		SolidBrush brushFont=new SolidBrush(Color.Black);
 		SolidBrush brushFontGroup=new SolidBrush(Color.White);
 		SolidBrush brushGroup=new SolidBrush(Color.LightSteelBlue);
 		Pen penSeperator=new Pen(new SolidBrush(Color.LightSteelBlue),1);
+		/// <summary>
+		/// The icon drawn at the entry's left, in the room the text's indent leaves.
+		/// </summary>
+		public Image icon;
 		public ioMenuItem(MenuItem mi) {
+			CloneMenu(mi);
 			OwnerDraw = true;
-			Text = "hallo";
 		}
 		protected override void OnDrawItem(DrawItemEventArgs e) {
 			Console.WriteLine("draw");
@@ -58,6 +62,9 @@ namespace om {
 				e.Graphics.DrawImage(imgSel,e.Bounds);
 			} else {
 				e.Graphics.FillRectangle(brush,e.Bounds);
+			}
+			if (icon != null) {
+				e.Graphics.DrawImage(icon, e.Bounds.Left + (istGroup ? 6 : 1), e.Bounds.Top + 3, 12, 12);
 			}
 			if (istGroup) {
 				// A 5-pixel stripe down the left edge, full item height.

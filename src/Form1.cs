@@ -1230,6 +1230,8 @@ namespace om
 
         private void menuItem12_Click(object sender, System.EventArgs e)
         {
+            // The form is created disabled, and Mono ignores Close on a disabled form.
+            this.Enabled = true;
             this.Close();
         }
 

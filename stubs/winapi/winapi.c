@@ -77,6 +77,9 @@ int UpdateLayeredWindow(Window hwnd, void *hdcDst, POINT *pptDst, SIZE *psize, v
         return 1;
     }
     XShapeCombineMask(display, top, ShapeBounding, 0, 0, None, ShapeSet);
+    /* The pointer passes through: on Windows it does where the window is transparent, and om's
+     * overlay, the one layered window here, is disabled where it is not. */
+    XShapeCombineRectangles(display, top, ShapeInput, 0, 0, NULL, 0, ShapeSet, Unsorted);
 
     int screen = DefaultScreen(display);
     XImage *image = XCreateImage(display, DefaultVisual(display, screen), DefaultDepth(display, screen),

@@ -1,0 +1,287 @@
+using System;
+using System.Drawing;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace om.Tests
+{
+    /// <summary>
+    /// One test a job, each on its own om process, driven like a user with xdotool.
+    /// </summary>
+    public class JobTests : IClassFixture<Tray>
+    {
+        // The readout panel (ui/bkg.png, 70,70,70 at alpha 220) over white at full opacity.
+        static readonly Color Panel = Color.FromArgb(95, 95, 95);
+        static readonly Color GuideLine = Color.FromArgb(128, 255, 128);
+
+        static void Measure(Point from, Point to, string keys = "ctrl alt", int button = 1)
+        {
+            Desktop.Xdo("mousemove " + from.X + " " + from.Y);
+            Desktop.Xdo("keydown " + keys);
+            Desktop.Click(from.X, from.Y, button);
+            Desktop.Xdo("keyup " + keys);
+            Desktop.Xdo("mousemove " + to.X + " " + to.Y);
+            Desktop.Click(to.X, to.Y, button);
+        }
+
+        /// <summary>The readout panel sits 50,7 into the overlay; this spot shows no text.</summary>
+        static bool PanelShows(Point overlay, Color color)
+        {
+            return Desktop.WaitFor(() => Desktop.Shows(new Rectangle(overlay.X + 52, overlay.Y + 9, 4, 4), color));
+        }
+
+        [Fact]
+        public void Start_PutsTheTrayIconUpAndChecksForUpdatesSilently()
+        {
+            using (Om om = new Om())
+            {
+                Assert.True(Desktop.WaitFor(() => om.Output.Contains("Product om06, build 2100")), om.Output);
+                Assert.Empty(Desktop.Windows("^Live update$"));
+            }
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("Microsoft.DirectX.DirectInput.dll")]
+        public void Start_WithoutTheRightUpdater_EndsInCriticalError(string updater)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "om-" + Guid.NewGuid());
+            foreach (string file in Directory.GetFiles(Om.Folder, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(folder, file.Substring(Om.Folder.Length).TrimStart('/'));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                if (Path.GetFileName(file) != "io_update.exe")
+                    File.Copy(file, copy);
+            }
+            if (updater != null)
+                File.Copy(Path.Combine(Om.Folder, updater), Path.Combine(folder, "io_update.exe"));
+            using (new Om(folder, false))
+            {
+                Desktop.Window("^Critical error$");
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Tray_RightClickOpensTheSkinnedMenuAtThePointer()
+        {
+            using (Om om = new Om())
+            {
+                Point icon = Om.Icon;
+                Rectangle menu = om.OpenMenu();
+                Assert.Equal(new Point(icon.X - 189, icon.Y - 231), menu.Location);
+                // The group header, drawn by ioMenuItem, and the icons of "$00" and "$04".
+                Assert.True(Desktop.Shows(menu, Color.LightSteelBlue));
+                Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 180, 60)));
+                Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 120, 120)));
+            }
+        }
+
+        [Fact]
+        public void Tray_DoubleClickShowsTheLastMeasurement()
+        {
+            using (Om om = new Om())
+            {
+                Measure(new Point(200, 200), new Point(300, 260));
+                // 100 x 60 apart: the overlay keeps its minimum of 180 x 80 (+1, +10).
+                Assert.Equal(new Rectangle(195, 195, 181, 90), Desktop.Window("^orangePixelmeter$"));
+                Assert.True(PanelShows(new Point(195, 195), Panel));
+                // The overlay's X button (at 122..134, 22..35 in the overlay) fades it out.
+                Desktop.Click(195 + 128, 195 + 28);
+                Assert.True(Desktop.WaitFor(() => !Desktop.Shows(new Rectangle(195, 195, 181, 90), Panel)));
+                Point icon = Om.Icon;
+                Desktop.Xdo("mousemove " + icon.X + " " + icon.Y + " click --repeat 2 --delay 80 1");
+                Assert.True(PanelShows(new Point(195, 195), Panel));
+            }
+        }
+        [Fact]
+        public void Measure_CtrlAltAndTwoClicksShowTheOverlayWhoseOButtonOpensTheColors()
+        {
+            using (Om om = new Om())
+            {
+                Measure(new Point(600, 300), new Point(400, 450));
+                // Dragged left and up: the overlay spans both points, 5 px around them.
+                Assert.Equal(new Rectangle(395, 295, 381, 170), Desktop.Window("^orangePixelmeter$"));
+                Assert.True(PanelShows(new Point(395, 295), Panel));
+                // dX, dY and the distance in the colours of their lines.
+                Rectangle readout = new Rectangle(395 + 70, 295 + 20, 40, 40);
+                Assert.True(Desktop.Shows(readout, Color.FromArgb(150, 200, 255)));
+                Assert.True(Desktop.Shows(readout, Color.FromArgb(100, 255, 100)));
+                Assert.True(Desktop.Shows(readout, Color.FromArgb(255, 150, 150)));
+                Desktop.Click(395 + 128, 295 + 45);
+                Desktop.Window("^Colors and Options$");
+            }
+        }
+
+        [Fact]
+        public void ShowLast_MenuShowsTheOverlay()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("Show Last");
+                Assert.True(PanelShows(new Point(0, 0), Panel));
+            }
+        }
+
+        static void Choose(string combo, string key)
+        {
+            Rectangle box = Desktop.Window(combo);
+            Desktop.Click(box.X + 20, box.Y + 10);
+            Desktop.Xdo("key " + key + " Return");
+        }
+
+        [Fact]
+        public void Options_ShiftAndTheRightButtonReplaceCtrlAltAndTheLeftButton()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("Options");
+                Desktop.Window("^Options$");
+                Choose("^Ctrl\\+Alt$", "Up");
+                Choose("^left button$", "Down");
+                Measure(new Point(500, 400), new Point(600, 460));
+                System.Threading.Thread.Sleep(1500);
+                Assert.False(Desktop.Shows(new Rectangle(547, 404, 4, 4), Panel));
+                Measure(new Point(500, 400), new Point(600, 460), "shift", 3);
+                Assert.True(PanelShows(new Point(495, 395), Panel));
+                // A second click brings the same dialog forward on its Options page.
+                om.Menu("Options");
+                Desktop.Window("^Options$");
+                Assert.Single(Desktop.Windows("^Colors and Options$"));
+            }
+        }
+
+        [Fact]
+        public void Colors_TheChosenPanelColorShowsOnTheOverlay()
+        {
+            using (Om om = new Om())
+            {
+                Measure(new Point(700, 500), new Point(800, 560));
+                Assert.True(PanelShows(new Point(695, 495), Panel));
+                om.Menu("Customize Colors");
+                Rectangle button = Desktop.Window("^Readout panel color");
+                Desktop.Click(button.X + 20, button.Y + 10);
+                Rectangle dialog = Desktop.Window("^Color$");
+                Desktop.Click(dialog.X + 114, dialog.Y + 100);
+                Rectangle ok = Desktop.Window("^OK$");
+                Desktop.Click(ok.X + 20, ok.Y + 10);
+                // Pure blue at the panel's alpha of 220, over white.
+                Assert.True(PanelShows(new Point(695, 495), Color.FromArgb(35, 35, 255)));
+            }
+        }
+
+        [Fact]
+        public void VerticalGuide_SlidesSnapsAndCloses()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("add Vertical");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(307, 400) == GuideLine));
+                Desktop.Xdo("mousemove 308 38 mousedown 1");
+                Desktop.Xdo("mousemove 400 38");
+                Desktop.Xdo("mousemove 500 38");
+                Assert.True(Desktop.WaitFor(() => Desktop.Shows(new Rectangle(500, 48, 16, 48), Color.FromArgb(255, 255, 200))));
+                Desktop.Xdo("mouseup 1");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(507, 400) == GuideLine && Desktop.Pixel(307, 400) != GuideLine));
+                Desktop.Xdo("mousemove 503 400");
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(503, Desktop.Pointer().X);
+                Desktop.Click(508, 22);
+                Desktop.Xdo("mousemove 503 400");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pointer().X == 500));
+                Desktop.Click(508, 8);
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(507, 400) != GuideLine));
+            }
+        }
+
+        [Fact]
+        public void HorizontalGuide_SlidesSnapsAndCloses()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("add Horizontal");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 307) == GuideLine));
+                Desktop.Xdo("mousemove 38 308 mousedown 1");
+                Desktop.Xdo("mousemove 38 400");
+                Desktop.Xdo("mousemove 38 500");
+                Assert.True(Desktop.WaitFor(() => Desktop.Shows(new Rectangle(48, 500, 48, 16), Color.FromArgb(255, 255, 200))));
+                Desktop.Xdo("mouseup 1");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 507) == GuideLine && Desktop.Pixel(400, 307) != GuideLine));
+                Desktop.Xdo("mousemove 400 503");
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(503, Desktop.Pointer().Y);
+                Desktop.Click(22, 508);
+                Desktop.Xdo("mousemove 400 503");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pointer().Y == 500));
+                Desktop.Click(8, 508);
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 507) != GuideLine));
+            }
+        }
+
+        [Fact]
+        public void Guides_TwentyAtMostAndAClosedSlotIsTakenAgain()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("add Vertical");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(307, 400) == GuideLine));
+                Assert.NotEqual(GuideLine, Desktop.Pixel(317, 400));
+                for (int n = 1; n < 21; n++)
+                    om.Menu("add Vertical");
+                for (int n = 0; n < 20; n++)
+                    Assert.True(Desktop.WaitFor(() => Desktop.Pixel(307 + n * 10, 400) == GuideLine), "guide " + n);
+                Assert.NotEqual(GuideLine, Desktop.Pixel(507, 400));
+                // The close button of the guide in slot 3, left of slot 4's guide.
+                Desktop.Click(335, 8);
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(337, 400) != GuideLine));
+                om.Menu("add Vertical");
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(337, 400) == GuideLine));
+                Assert.NotEqual(GuideLine, Desktop.Pixel(507, 400));
+            }
+        }
+
+        [Fact]
+        public void CheckForUpdates_TheUpdaterReportsInABox()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("Check for Updates");
+                Desktop.Window("^Live update$");
+                Desktop.Run("pkill", "-f io_update.exe");
+            }
+        }
+
+        [Fact]
+        public void Help_ShowsTheTips()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("Help");
+                Desktop.Window("^Help / Tips$");
+            }
+        }
+
+        [Fact]
+        public void About_ShowsReleaseBuildDateAndWebsite()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("About");
+                Desktop.Window("^Release 2\\.10, build 2100, 05/21/2006$");
+                Desktop.Window("^http://www\\.welronex\\.example/$");
+            }
+        }
+
+        [Fact]
+        public void Exit_EndsTheProgram()
+        {
+            using (Om om = new Om())
+            {
+                om.Menu("Exit");
+                Assert.True(om.Exited(5000));
+            }
+        }
+    }
+}

@@ -53,7 +53,7 @@ namespace om
             this.lTips.Text = "Measure: hold the modifier (Ctrl+Alt unless changed in Options) and click (left button " +
                 "unless changed) to set the first point, move, and click again to set the second. The " +
                 "overlay shows dX (blue), dY (green) and the straight distance (red).\n\n" +
-                "Overlay: X fades it out, O opens the colors. Esc hides it. Double-click the tray icon " +
+                "Overlay: X fades it out, O opens the colors. Double-click the tray icon " +
                 "or choose Show Last to see the last measurement again.\n\n" +
                 "Guides: Add Vertical and Add Horizontal put up a guide line (up to 20 each). Drag it " +
                 "by its slide handle, which shows its position; the snap button pulls the pointer onto " +

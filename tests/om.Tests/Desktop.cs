@@ -201,7 +201,8 @@ namespace om.Tests
             if (!process.HasExited)
                 process.Kill();
             process.WaitForExit();
-            Thread.Sleep(300);
+            Point icon = Icon;
+            Desktop.WaitFor(() => Desktop.Pixel(icon.X, icon.Y) != IconColor);
         }
     }
 

@@ -280,7 +280,10 @@ namespace om.Tests
             using (Om om = new Om())
             {
                 om.Menu("Exit");
-                Assert.True(om.Exited(5000));
+                Point icon = Om.Icon;
+                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(icon.X, icon.Y) != Om.IconColor));
+                // Mono's shutdown at times waits 40 s on its finalizer thread.
+                Assert.True(om.Exited(60000));
             }
         }
     }

@@ -172,52 +172,47 @@ namespace om.Tests
             }
         }
 
+        /// <summary>
+        /// A guide's line, slide handle, position label, snap and close button. P takes a spot
+        /// across and along the guide: x and y for a vertical one, y and x for a horizontal one.
+        /// </summary>
+        static void GuideSlidesSnapsAndCloses(string entry, bool vertical)
+        {
+            Func<int, int, Point> P = (across, along) => vertical ? new Point(across, along) : new Point(along, across);
+            Func<Point, bool> line = at => Desktop.Pixel(at.X, at.Y) == GuideLine;
+            Func<int> pointer = () => vertical ? Desktop.Pointer().X : Desktop.Pointer().Y;
+            using (Om om = new Om())
+            {
+                om.Menu(entry);
+                Assert.True(Desktop.WaitFor(() => line(P(307, 400))));
+                Desktop.Xdo("mousemove " + P(308, 38).X + " " + P(308, 38).Y + " mousedown 1");
+                Desktop.Xdo("mousemove " + P(400, 38).X + " " + P(400, 38).Y);
+                Desktop.Xdo("mousemove " + P(500, 38).X + " " + P(500, 38).Y);
+                Rectangle label = new Rectangle(P(500, 48), vertical ? new Size(16, 48) : new Size(48, 16));
+                Assert.True(Desktop.WaitFor(() => Desktop.Shows(label, Color.FromArgb(255, 255, 200))));
+                Desktop.Xdo("mouseup 1");
+                Assert.True(Desktop.WaitFor(() => line(P(507, 400)) && !line(P(307, 400))));
+                Desktop.Xdo("mousemove " + P(503, 400).X + " " + P(503, 400).Y);
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(503, pointer());
+                Desktop.Click(P(508, 22).X, P(508, 22).Y);
+                Desktop.Xdo("mousemove " + P(503, 400).X + " " + P(503, 400).Y);
+                Assert.True(Desktop.WaitFor(() => pointer() == 500));
+                Desktop.Click(P(508, 8).X, P(508, 8).Y);
+                Assert.True(Desktop.WaitFor(() => !line(P(507, 400))));
+            }
+        }
+
         [Fact]
         public void VerticalGuide_SlidesSnapsAndCloses()
         {
-            using (Om om = new Om())
-            {
-                om.Menu("add Vertical");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(307, 400) == GuideLine));
-                Desktop.Xdo("mousemove 308 38 mousedown 1");
-                Desktop.Xdo("mousemove 400 38");
-                Desktop.Xdo("mousemove 500 38");
-                Assert.True(Desktop.WaitFor(() => Desktop.Shows(new Rectangle(500, 48, 16, 48), Color.FromArgb(255, 255, 200))));
-                Desktop.Xdo("mouseup 1");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(507, 400) == GuideLine && Desktop.Pixel(307, 400) != GuideLine));
-                Desktop.Xdo("mousemove 503 400");
-                System.Threading.Thread.Sleep(500);
-                Assert.Equal(503, Desktop.Pointer().X);
-                Desktop.Click(508, 22);
-                Desktop.Xdo("mousemove 503 400");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pointer().X == 500));
-                Desktop.Click(508, 8);
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(507, 400) != GuideLine));
-            }
+            GuideSlidesSnapsAndCloses("add Vertical", true);
         }
 
         [Fact]
         public void HorizontalGuide_SlidesSnapsAndCloses()
         {
-            using (Om om = new Om())
-            {
-                om.Menu("add Horizontal");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 307) == GuideLine));
-                Desktop.Xdo("mousemove 38 308 mousedown 1");
-                Desktop.Xdo("mousemove 38 400");
-                Desktop.Xdo("mousemove 38 500");
-                Assert.True(Desktop.WaitFor(() => Desktop.Shows(new Rectangle(48, 500, 48, 16), Color.FromArgb(255, 255, 200))));
-                Desktop.Xdo("mouseup 1");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 507) == GuideLine && Desktop.Pixel(400, 307) != GuideLine));
-                Desktop.Xdo("mousemove 400 503");
-                System.Threading.Thread.Sleep(500);
-                Assert.Equal(503, Desktop.Pointer().Y);
-                Desktop.Click(22, 508);
-                Desktop.Xdo("mousemove 400 503");
-                Assert.True(Desktop.WaitFor(() => Desktop.Pointer().Y == 500));
-                Desktop.Click(8, 508);
-                Assert.True(Desktop.WaitFor(() => Desktop.Pixel(400, 507) != GuideLine));
-            }
+            GuideSlidesSnapsAndCloses("add Horizontal", false);
         }
 
         [Fact]

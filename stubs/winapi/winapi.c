@@ -96,8 +96,16 @@ int UpdateLayeredWindow(Window hwnd, void *hdcDst, POINT *pptDst, SIZE *psize, v
             XPutPixel(image, x, y, pixel);
         }
     }
-    XPutImage(display, hwnd, DefaultGC(display, screen), image, 0, 0, 0, 0, psize->cx, psize->cy);
+    /* As on Windows, the image stays with the window: it becomes the top-level window's background,
+     * which the X server repaints by itself, and Mono's client window no longer covers it. */
+    Pixmap pixmap = XCreatePixmap(display, top, psize->cx, psize->cy, DefaultDepth(display, screen));
+    XPutImage(display, pixmap, DefaultGC(display, screen), image, 0, 0, 0, 0, psize->cx, psize->cy);
     XDestroyImage(image);
+    XSetWindowBackgroundPixmap(display, top, pixmap);
+    XFreePixmap(display, pixmap);
+    if (top != hwnd)
+        XShapeCombineRectangles(display, hwnd, ShapeBounding, 0, 0, NULL, 0, ShapeSet, Unsorted);
+    XClearWindow(display, top);
     XFlush(display);
     return 1;
 }

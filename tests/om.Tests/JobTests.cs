@@ -158,17 +158,23 @@ namespace om.Tests
         {
             using (Om om = new Om())
             {
-                Measure(new Point(700, 500), new Point(800, 560));
-                Assert.True(PanelShows(new Point(695, 495), Panel));
+                Measure(new Point(100, 100), new Point(200, 160));
+                Assert.True(PanelShows(new Point(95, 95), Panel));
                 om.Menu("Customize Colors");
+                // The dialog covers the readout panel.
+                Rectangle colors = Desktop.Window("^Colors and Options$");
+                Assert.True(colors.Contains(95 + 56, 95 + 13), colors.ToString());
                 Rectangle button = Desktop.Window("^Readout panel color");
                 Desktop.Click(button.X + 20, button.Y + 10);
                 Rectangle dialog = Desktop.Window("^Color$");
                 Desktop.Click(dialog.X + 114, dialog.Y + 100);
                 Rectangle ok = Desktop.Window("^OK$");
                 Desktop.Click(ok.X + 20, ok.Y + 10);
-                // Pure blue at the panel's alpha of 220, over white.
-                Assert.True(PanelShows(new Point(695, 495), Color.FromArgb(35, 35, 255)));
+                // Closed with its title bar's close button, it uncovers the panel in its new
+                // colour: pure blue at the panel's alpha of 220, over white.
+                Desktop.Click(colors.Right - 12, colors.Y + 10);
+                Assert.True(Desktop.WaitFor(() => Desktop.Windows("^Colors and Options$").Length == 0));
+                Assert.True(PanelShows(new Point(95, 95), Color.FromArgb(35, 35, 255)));
             }
         }
 

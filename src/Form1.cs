@@ -1222,7 +1222,8 @@ namespace om
 
         private void notifyIcon1_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Right)
+            // Mono may report a stale left button beside the right one.
+            if ((e.Button & MouseButtons.Right) != 0)
             {
                 contextMenu1.Show(ctxProvider, new Point(Control.MousePosition.X-181-8, Control.MousePosition.Y-223-8));
             }

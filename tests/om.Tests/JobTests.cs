@@ -76,6 +76,10 @@ namespace om.Tests
                 Assert.True(Desktop.Shows(menu, Color.LightSteelBlue));
                 Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 180, 60)));
                 Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 120, 120)));
+                // A click elsewhere dismisses it; the next right-click opens it again.
+                Desktop.Click(500, 300);
+                Assert.True(Desktop.WaitFor(() => Desktop.Windows("^Menu PopUp$").Length == 0));
+                Assert.Equal(menu, om.OpenMenu());
             }
         }
 

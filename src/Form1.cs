@@ -799,8 +799,8 @@ namespace om
                                         }
                                         catch
                                         {
-                                            fColor color = new fColor();
-                                            color.Show();
+                                            this.color = new fColor();
+                                            this.color.Show();
                                         }
                                     }
                                 }

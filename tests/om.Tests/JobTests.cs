@@ -115,7 +115,17 @@ namespace om.Tests
                 Assert.True(Desktop.Shows(readout, Color.FromArgb(100, 255, 100)));
                 Assert.True(Desktop.Shows(readout, Color.FromArgb(255, 150, 150)));
                 Desktop.Click(395 + 128, 295 + 45);
-                Desktop.Window("^Colors and Options$");
+                Rectangle colors = Desktop.Window("^Colors and Options$");
+                // Closed, it opens anew; then turned to its Options page, O brings back its Colors.
+                Desktop.Click(colors.Right - 12, colors.Y + 10);
+                Assert.True(Desktop.WaitFor(() => Desktop.Windows("^Colors and Options$").Length == 0));
+                Desktop.Click(395 + 128, 295 + 45);
+                colors = Desktop.Window("^Colors and Options$");
+                Desktop.Click(colors.X + 82, colors.Y + 30);
+                Desktop.Window("^Options$");
+                Desktop.Click(395 + 128, 295 + 45);
+                Assert.True(Desktop.WaitFor(() => Desktop.Windows("^Options$").Length == 0));
+                Assert.Single(Desktop.Windows("^Colors and Options$"));
             }
         }
 

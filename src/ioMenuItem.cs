@@ -55,13 +55,13 @@ namespace om {
 				brush=new SolidBrush(Color.FromArgb(100,0,255,0));
 				brush=new SolidBrush(SystemColors.Menu);
 			}
-			if (sel && Enabled) {
-				e.Graphics.DrawString(tmpText, font,brushFont, e.Bounds);
-			}
 			if (sel) {
 				e.Graphics.DrawImage(imgSel,e.Bounds);
 			} else {
 				e.Graphics.FillRectangle(brush,e.Bounds);
+			}
+			if (sel && Enabled) {
+				e.Graphics.DrawString(tmpText, font,brushFont, e.Bounds);
 			}
 			if (icon != null) {
 				e.Graphics.DrawImage(icon, e.Bounds.Left + (istGroup ? 6 : 1), e.Bounds.Top + 3, 12, 12);

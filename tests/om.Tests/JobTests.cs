@@ -76,6 +76,10 @@ namespace om.Tests
                 Assert.True(Desktop.Shows(menu, Color.LightSteelBlue));
                 Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 180, 60)));
                 Assert.True(Desktop.Shows(menu, Color.FromArgb(255, 120, 120)));
+                // The entry under the pointer: its label in black over the highlight (ui/selItem.PNG).
+                Rectangle options = new Rectangle(menu.X + 20, menu.Y + 41, 80, 14);
+                Desktop.Xdo("mousemove " + (menu.X + 60) + " " + (menu.Y + 48));
+                Assert.True(Desktop.WaitFor(() => Desktop.Shows(options, Color.FromArgb(165, 165, 255)) && Desktop.Shows(options, Color.Black)));
                 // A click elsewhere dismisses it; the next right-click opens it again.
                 Desktop.Click(500, 300);
                 Assert.True(Desktop.WaitFor(() => Desktop.Windows("^Menu PopUp$").Length == 0));

@@ -41,6 +41,8 @@ namespace om
             if (disposing && components != null)
             {
                 components.Dispose();
+                font.Dispose();
+                brush.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -180,9 +182,9 @@ namespace om
                 // Only X follows the cursor and the top stays at 0, so the guide slides sideways
                 // along the screen top.
                 Location = new Point(Control.MousePosition.X, 0);
-                // Works on a clone so the image list's template stays blank. Each move draws onto
-                // a fresh copy.
-                Image img = (Image)ilLabel.Images[0].Clone();
+                // The image list hands out a fresh copy, so its template stays blank. Each move
+                // draws onto a new copy, which replaces and frees the last one.
+                Image img = ilLabel.Images[0];
                 Graphics g = Graphics.FromImage(img);
                 g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
@@ -197,7 +199,12 @@ namespace om
                     System.Drawing.Drawing2D.MatrixOrder.Append);
                 g.Transform = mtx;
                 g.DrawString(Control.MousePosition.X.ToString(), font, brush, 0, 0);
+                g.Dispose();
+                mtx.Dispose();
+                Image old = pPx.BackgroundImage;
                 pPx.BackgroundImage = img;
+                if (old != null)
+                    old.Dispose();
             }
 
         }

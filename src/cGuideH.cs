@@ -37,6 +37,8 @@ namespace om
             if (disposing && components != null)
             {
                 components.Dispose();
+                font.Dispose();
+                brush.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -175,9 +177,9 @@ namespace om
                 // Only Y follows the cursor and the left edge stays at 0, so the guide slides up
                 // and down along the screen's left side.
                 Location = new Point(0,Control.MousePosition.Y);
-                // Works on a clone so the image list's template stays blank. Each move draws onto
-                // a fresh copy.
-                Image img = (Image)ilLabel.Images[0].Clone();
+                // The image list hands out a fresh copy, so its template stays blank. Each move
+                // draws onto a new copy, which replaces and frees the last one.
+                Image img = ilLabel.Images[0];
                 Graphics g = Graphics.FromImage(img);
                 g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
@@ -187,7 +189,11 @@ namespace om
                 g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
                 // The label text is drawn unrotated, so the Y value reads left to right.
                 g.DrawString(Control.MousePosition.Y.ToString(), font, brush, 0, 0);
+                g.Dispose();
+                Image old = pPx.BackgroundImage;
                 pPx.BackgroundImage = img;
+                if (old != null)
+                    old.Dispose();
             }
 
         }

@@ -157,7 +157,7 @@ namespace om
         {
             if (e.Button == MouseButtons.Left)
             {
-                Location = new Point(Control.MousePosition.X, 0);
+                Location = new Point(0, Control.MousePosition.Y);
             }
         }
 
@@ -165,7 +165,7 @@ namespace om
         {
             if (e.Button == MouseButtons.Left)
             {
-                Location = new Point(Control.MousePosition.X, 0);
+                Location = new Point(0, Control.MousePosition.Y);
             }
 
         }

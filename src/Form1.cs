@@ -1133,8 +1133,11 @@ namespace om
             this.drawOut(g, this.dD.ToString(), this.font, this.brushR, offX + 20+5, offY + 24 + 7);
 
             // An 11x11 marker is drawn centred on each end point (5 px back from it).
-            g.DrawImageUnscaled(this.imageList1.Images[0], -this.posXO, -this.posYO, 11, 11);
-            g.DrawImageUnscaled(this.imageList1.Images[0], this.mouseX- this.thisX-5, this.mouseY- this.thisY-5);
+            // The image list hands out a new copy on each access, freed once drawn.
+            Image marker = this.imageList1.Images[0];
+            g.DrawImageUnscaled(marker, -this.posXO, -this.posYO, 11, 11);
+            g.DrawImageUnscaled(marker, this.mouseX- this.thisX-5, this.mouseY- this.thisY-5);
+            marker.Dispose();
         }
         /// <summary>
         /// Four white copies offset by half a pixel form a halo under the text, so labels

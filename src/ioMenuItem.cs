@@ -53,6 +53,7 @@ namespace om {
 				sel=true;
 			} else {
 				brush=new SolidBrush(Color.FromArgb(100,0,255,0));
+				brush.Dispose();
 				brush=new SolidBrush(SystemColors.Menu);
 			}
 			if (sel) {
@@ -60,6 +61,7 @@ namespace om {
 			} else {
 				e.Graphics.FillRectangle(brush,e.Bounds);
 			}
+			brush.Dispose();
 			if (sel && Enabled) {
 				e.Graphics.DrawString(tmpText, font,brushFont, e.Bounds);
 			}

@@ -197,6 +197,8 @@ namespace om
                 {
                     components.Dispose();
                 }
+                // Mono's NotifyIcon does not join the container it is given.
+                notifyIcon1.Dispose();
             }
             base.Dispose( disposing );
         }

@@ -301,8 +301,7 @@ namespace om.Tests
                 om.Menu("Exit");
                 Point icon = Om.Icon;
                 Assert.True(Desktop.WaitFor(() => Desktop.Pixel(icon.X, icon.Y) != Om.IconColor));
-                // Mono's shutdown at times waits 40 s on its finalizer thread.
-                Assert.True(om.Exited(60000));
+                Assert.True(om.Exited(10000));
             }
         }
     }

@@ -412,7 +412,10 @@ namespace om
             s_Mutex = new System.Threading.Mutex(true, "solvalin");
             if (s_Mutex.WaitOne(0, false))
             {
-                Application.Run(new Form1());
+                // A failed startup check has already closed, and so disposed, the form.
+                Form1 form = new Form1();
+                if (!form.IsDisposed)
+                    Application.Run(form);
             }
             else
             {

@@ -168,6 +168,11 @@ namespace om.Tests
             return process.WaitForExit(ms);
         }
 
+        public int ExitCode
+        {
+            get { return process.ExitCode; }
+        }
+
         /// <summary>The middle of om's icon in the tray, at the right end of the tray's panel.</summary>
         public static Point Icon
         {

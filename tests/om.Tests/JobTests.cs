@@ -57,9 +57,14 @@ namespace om.Tests
             }
             if (updater != null)
                 File.Copy(Path.Combine(Om.Folder, updater), Path.Combine(folder, "io_update.exe"));
-            using (new Om(folder, false))
+            using (Om om = new Om(folder, false))
             {
                 Desktop.Window("^Critical error$");
+                // Confirmed, the message ends the program cleanly.
+                Rectangle ok = Desktop.Window("^OK$");
+                Desktop.Click(ok.X + 20, ok.Y + 10);
+                Assert.True(om.Exited(10000));
+                Assert.Equal(0, om.ExitCode);
             }
             Directory.Delete(folder, true);
         }

@@ -81,7 +81,7 @@ namespace om
             this.pSlide.Name = "pSlide";
             this.pSlide.MouseLeave += new System.EventHandler(this.pSlide_MouseLeave);
             this.pSlide.MouseDown += new System.Windows.Forms.MouseEventHandler(this.pSlide_MouseDown);
-            this.pSlide.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panel2_MouseMove);
+            this.pSlide.MouseMove += new System.Windows.Forms.MouseEventHandler(this.pSlide_MouseMove);
             this.pSlide.MouseEnter += new System.EventHandler(this.pSlide_MouseEnter);
             this.pSlide.MouseUp += new System.Windows.Forms.MouseEventHandler(this.pSlide_MouseUp);
             // 
@@ -175,7 +175,7 @@ namespace om
 
         }
 
-        private void panel2_MouseMove(object sender, MouseEventArgs e)
+        private void pSlide_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {

@@ -35,10 +35,9 @@ namespace om {
 			}
 			if (Text.StartsWith(">")) {
 				istGroup = true;
-				int l = Text.Length;
 				// Drops the leading ">" marker, so ">Tools" becomes "  Tools" here, and six
 				// leading spaces in all after the padding below.
-				tmpText = Text.Substring(1, l-1);
+				tmpText = Text.Substring(1);
 				tmpText = "  " + tmpText;
 			} else {
 				tmpText = Text;
@@ -49,11 +48,9 @@ namespace om {
 			if (!Enabled) {
 				brush=new SolidBrush(Color.LightSteelBlue);
 			} else if ((e.State & DrawItemState.Selected) != 0) {
-				brush=new SolidBrush(Color.FromArgb(100,0,0,255));;
+				brush=new SolidBrush(Color.FromArgb(100,0,0,255));
 				sel=true;
 			} else {
-				brush=new SolidBrush(Color.FromArgb(100,0,255,0));
-				brush.Dispose();
 				brush=new SolidBrush(SystemColors.Menu);
 			}
 			if (sel) {

@@ -856,7 +856,7 @@ namespace om
                     }
                 }
             }
-            #region mym
+            #region measure
 
             // check status
             if (this.mouseXold != this.mouseX || this.mouseYold != this.mouseY)
@@ -961,7 +961,7 @@ namespace om
             }
         }
         #endregion
-        #region referesh
+        #region refresh
 		/// <summary>
 		/// The content comes from SetBitmap, not from the paint Graphics, so painting just triggers
 		/// a full layered redraw.
@@ -977,7 +977,7 @@ namespace om
         private void refresh()
         {
             createImage();
-            SetBitmap(bitmap, (byte)this.thisO);
+            SetBitmap(bitmap, this.thisO);
             bitmap.Dispose();
             g.Dispose();
         }
@@ -986,14 +986,14 @@ namespace om
             if (buffer)
             {
                 createImage();
-                SetBitmap(bitmap, (byte)this.thisO);
+                SetBitmap(bitmap, this.thisO);
                 bitmap.Dispose();
                 g.Dispose();
             }
             else
             {
                 createImage();
-                SetBitmap(bitmap, (byte)this.thisO);
+                SetBitmap(bitmap, this.thisO);
                 bitmap.Dispose();
                 g.Dispose();
             }

@@ -127,7 +127,7 @@ namespace om
             dD;
         public double O = 0;
         private byte
-            o;
+            targetO;
         private int
             oOld;
         private byte
@@ -573,7 +573,7 @@ namespace om
                         finPosition = true;
                         // Ending a measurement sets full opacity. secondPosition becomes false, so
                         // timer1_Tick stops following the cursor and the last points are kept.
-                        this.o = 255;
+                        this.targetO = 255;
                     }
                     if (readyToStart && !secondPosition)
                     {
@@ -581,7 +581,7 @@ namespace om
                         readyToStart = false;
                         // Starting a measurement uses 150 as the target, so the overlay is half
                         // transparent while dragging.
-                        this.o = 150;
+                        this.targetO = 150;
                         this.Visible = true;
                     }
                 }
@@ -603,13 +603,13 @@ namespace om
                     {
                         secondPosition = false;
                         finPosition = true;
-                        this.o = 255;
+                        this.targetO = 255;
                     }
                     if (readyToStart && !secondPosition)
                     {
                         startPosition = true;
                         readyToStart = false;
-                        this.o = 150;
+                        this.targetO = 150;
                         this.Visible = true;
                     }
                 }
@@ -627,13 +627,13 @@ namespace om
                     {
                         secondPosition = false;
                         finPosition = true;
-                        this.o = 255;
+                        this.targetO = 255;
                     }
                     if (readyToStart && !secondPosition)
                     {
                         startPosition = true;
                         readyToStart = false;
-                        this.o = 150;
+                        this.targetO = 150;
                         this.Visible = true;
                     }
                 }
@@ -727,7 +727,7 @@ namespace om
             // Only a target of 0 is set here; the fade in timer1_Tick brings thisO down to it.
             if (e.KeyCode == Keys.Escape)
             {
-                this.o = 0;
+                this.targetO = 0;
                 this.Visible = false;
             }
         }
@@ -743,7 +743,7 @@ namespace om
                 // The close and colour buttons respond only when the target opacity is above 150.
                 // That is after the second click (255) or when shown from the menu, not during the
                 // drag (150).
-                if (this.o > 150)
+                if (this.targetO > 150)
                 {
                     // Hit box in bitmap coordinates: x 122 to 134, y 22 to 35 for the close button
                     // and y 39 to 52 for the colour button. This falls inside the 18x18 hover
@@ -766,7 +766,7 @@ namespace om
                                     // on every tick while the button is held.
                                     if (button0)
                                     {
-                                        this.o = 0;
+                                        this.targetO = 0;
                                     }
                                 }
                                 else
@@ -929,10 +929,10 @@ namespace om
                 this.dD = Math.Round(Math.Sqrt(this.dX * this.dX + this.dY * this.dY), 2);
             }
             #endregion
-            // thisO is the shown opacity and o the target. thisO moves 5 per 30 ms tick, so a fade
-            // from 0 to 255 takes 51 ticks, about 1.5 s. Every target used (0, 150, 255) is a
+            // thisO is the shown opacity and targetO the target. thisO moves 5 per 30 ms tick, so a
+            // fade from 0 to 255 takes 51 ticks, about 1.5 s. Every target used (0, 150, 255) is a
             // multiple of 5, so the byte lands exactly on it.
-            if (this.o < this.thisO)
+            if (this.targetO < this.thisO)
             {
                 this.thisO -= 5;
                 if (this.thisO < 0)
@@ -946,7 +946,7 @@ namespace om
                 }
                 this.refresh(true);
             }
-            if (this.o > this.thisO)
+            if (this.targetO > this.thisO)
             {
                 this.thisO += 5;
                 if (this.thisO > 255)
@@ -1182,7 +1182,7 @@ namespace om
         /// </summary>
         private void menuItem3_Click(object sender, System.EventArgs e)
         {
-            this.o = 255;
+            this.targetO = 255;
             this.Visible = true;
         }
 
@@ -1224,7 +1224,7 @@ namespace om
 
         private void notifyIcon1_DoubleClick(object sender, System.EventArgs e)
         {
-            this.o = 255;
+            this.targetO = 255;
             this.Visible = true;
         }
 
